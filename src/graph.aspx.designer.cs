@@ -1,0 +1,7 @@
+namespace SignalR.Intro
+{
+    public partial class graph
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
