@@ -1,3 +1,4 @@
+using System.Configuration;
 using Microsoft.AspNet.SignalR;
 using Owin;
 
@@ -7,6 +8,8 @@ namespace SignalR.Intro
     {
         public void Configuration(IAppBuilder app)
         {
+            ChatHub.AccessToken = ConfigurationManager.AppSettings["AccessToken"] ?? ChatHub.AccessToken;
+            ChatHub.MURL = ConfigurationManager.AppSettings["MURL"] ?? ChatHub.MURL;
             // Exposes the hubs, including "chat", at the default path.
             app.MapSignalR(new HubConfiguration());
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR.Client;
@@ -18,6 +19,7 @@ public class App : IDisposable
             try
             {
                 new WebClient().DownloadString("http://127.0.0.1:8080/graph.aspx");
+                new TcpClient("127.0.0.1", 5005).Close();
                 return;
             }
             catch when (i < 300 && !start.HasExited)
@@ -83,4 +85,11 @@ public class ChatTests : IClassFixture<App>
 
     [Fact]
     public void GraphPage() => Assert.Contains("id=\"form1\"", new WebClient().DownloadString("http://127.0.0.1:8080/graph.aspx"));
+
+    [Fact]
+    public async Task FreeTextGoesToTheAssistant()
+    {
+        Assert.Equal("You said: my balance|You said: my balance", await Ask("my balance"));
+        Assert.StartsWith("I'm afraid I didn't understand", await Ask(""));
+    }
 }
