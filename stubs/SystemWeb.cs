@@ -66,7 +66,9 @@ namespace Microsoft.Owin.Host.SystemWeb
             context.Items["owin.Environment"] = env;
             context.Response.BufferOutput = false;
             await Pipeline.Value(env);
-            if (!env.ContainsKey("systemweb.NotHandled"))
+            if (env.ContainsKey("systemweb.NotHandled"))
+                context.Response.BufferOutput = true;
+            else
                 context.ApplicationInstance.CompleteRequest();
         }
     }
