@@ -117,12 +117,11 @@ namespace SignalR.Intro
             // connections in the application, not just this request.
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
             string json = JsonConvert.SerializeObject(msg);
-            // Set from the character count, which matches the bytes written only because the body
-            // is encoded as ASCII below.
-            request.ContentLength = json.Length;
+            // Set from the byte count of the UTF-8 body written below.
+            request.ContentLength = System.Text.Encoding.UTF8.GetByteCount(json);
             using (var streamWriter = request.GetRequestStream())
             {
-                using (var writer = new StreamWriter(streamWriter, System.Text.Encoding.ASCII))
+                using (var writer = new StreamWriter(streamWriter, new System.Text.UTF8Encoding(false)))
                 {
                     writer.Write(json);
                 }

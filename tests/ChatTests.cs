@@ -90,6 +90,7 @@ public class ChatTests : IClassFixture<App>
     public async Task FreeTextGoesToTheAssistant()
     {
         Assert.Equal("You said: my balance|You said: my balance", await Ask("my balance"));
+        Assert.Equal("You said: café|You said: café", await Ask("café"));
         Assert.StartsWith("I'm afraid I didn't understand", await Ask(""));
     }
 }
