@@ -82,7 +82,6 @@ namespace SignalR.Intro
         public static string sendNotification(string token, string MSGURL, string TxtMsg, string fid)
         {
             String RES = null;
-            var client = new System.Net.Http.HttpClient();
             var request = (HttpWebRequest)WebRequest.Create(MSGURL);
 
             request.Method = "POST";
