@@ -23,11 +23,11 @@ namespace SignalR.Intro
         /// </summary>
         public override System.Threading.Tasks.Task OnConnected()
         {
-            UserConnection UserConnection = new UserConnection();
-            UserConnection.ConnectionID = Context.ConnectionId;
+            UserConnection userConnection = new UserConnection();
+            userConnection.ConnectionID = Context.ConnectionId;
 
-                Clients.Client(UserConnection.ConnectionID).Connected("Connected");
-                Clients.Client(UserConnection.ConnectionID).showMessage("Welcome To TORVEDOR Chat bot ", "Welcome !");
+                Clients.Client(userConnection.ConnectionID).Connected("Connected");
+                Clients.Client(userConnection.ConnectionID).showMessage("Welcome To TORVEDOR Chat bot ", "Welcome !");
 
 
             return base.OnConnected();
