@@ -38,7 +38,7 @@ namespace SignalR.Intro
         /// </summary>
         public void BroadcastMessage(string message)
         {
-            String FID = Context.ConnectionId;
+            String connectionId = Context.ConnectionId;
             Activity msg = new Activity();
             // Matching ignores surrounding whitespace and case, so " hi " selects the same branch
             // as "HI".
@@ -46,28 +46,28 @@ namespace SignalR.Intro
             {                
                 // "REPORT" and "HI" send identical output.
                 case "REPORT":
-                    Clients.Client(FID).showMessage("Please Select Report Type. Dividend Report Or Account Summary ? ", "Select Report Type <div class='block block-strong' style=''><p class='buttons-row'>" + Bubbleselect("Dividend") + Bubbleselect("Summary") + "</p></div>");
+                    Clients.Client(connectionId).showMessage("Please Select Report Type. Dividend Report Or Account Summary ? ", "Select Report Type <div class='block block-strong' style=''><p class='buttons-row'>" + Bubbleselect("Dividend") + Bubbleselect("Summary") + "</p></div>");
                     break;
                 case "HI":
-                    Clients.Client(FID).showMessage("Please Select Report Type. Dividend Report Or Account Summary ? ", "Select Report Type <div class='block block-strong' style=''><p class='buttons-row'>" + Bubbleselect("Dividend") + Bubbleselect("Summary") + "</p></div>");
+                    Clients.Client(connectionId).showMessage("Please Select Report Type. Dividend Report Or Account Summary ? ", "Select Report Type <div class='block block-strong' style=''><p class='buttons-row'>" + Bubbleselect("Dividend") + Bubbleselect("Summary") + "</p></div>");
                     break;
                 case "DIVIDEND":
-                    Clients.Client(FID).showMessage("Dividend Report.         you have Hundred and thirty one point three percent Hike on dividend", "<p>You Have 131.3% Hike on Dividend </p><img src='http://reports.example/Images/graph.png' width='100%' class='enlarge' onclick='popupimg()' />");
+                    Clients.Client(connectionId).showMessage("Dividend Report.         you have Hundred and thirty one point three percent Hike on dividend", "<p>You Have 131.3% Hike on Dividend </p><img src='http://reports.example/Images/graph.png' width='100%' class='enlarge' onclick='popupimg()' />");
                     break;
                 case "SUMMARY":
-                    Clients.Client(FID).showMessage("No Data Found", "No Data Found");
+                    Clients.Client(connectionId).showMessage("No Data Found", "No Data Found");
                     break;
                 default:
                     try
                     {
                         // Deserializing an error-message string fails, so both a failed request
                         // and an unparseable reply end in the catch below.
-                        msg = JsonConvert.DeserializeObject<Activity>(sendNotification(ChatHub.AccessToken, ChatHub.MURL, message, FID));
-                        Clients.Client(FID).showMessage(msg.Text, msg.Text);
+                        msg = JsonConvert.DeserializeObject<Activity>(sendNotification(ChatHub.AccessToken, ChatHub.MURL, message, connectionId));
+                        Clients.Client(connectionId).showMessage(msg.Text, msg.Text);
                     }
                     catch
                     {
-                        Clients.Client(FID).showMessage("I'm afraid I didn't understand, could you try again, please? ", "I'm afraid I didn't understand, could you try again, please?");
+                        Clients.Client(connectionId).showMessage("I'm afraid I didn't understand, could you try again, please? ", "I'm afraid I didn't understand, could you try again, please?");
                     }
                     break;
             }
@@ -79,7 +79,7 @@ namespace SignalR.Intro
         /// response body. On any exception during the response the exception message is returned
         /// instead, so callers get a non-JSON string rather than an error.
         /// </summary>
-        public static string sendNotification(string token, string MSGURL, string TxtMsg, string fid)
+        public static string sendNotification(string token, string MSGURL, string TxtMsg, string connectionId)
         {
             String RES = null;
             var request = (HttpWebRequest)WebRequest.Create(MSGURL);
@@ -95,7 +95,7 @@ namespace SignalR.Intro
             };
             msg.Recipient = new ChannelAccount()
             {
-                Id = fid,
+                Id = connectionId,
                 Name = "dfmbotregister"
             };
             msg.ChannelId = "webchat";
